@@ -95,6 +95,7 @@ namespace DBUtility
                     mSecretKey = Base64.DecodeBase64(_SecretKeyStr);
                     mIV = Base64.DecodeBase64(_IVStr);
                 }
+                mZ = mSecretKey;
                 error = jmType == E7SM4JMEnum.AES加密 ? AESSelfTest() : SM4SelfTest();
                 if (error != "")
                 {

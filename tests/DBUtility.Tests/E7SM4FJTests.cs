@@ -69,11 +69,12 @@ namespace DBUtility.Tests
         }
 
         [Fact]
-        public void GetVectorIsSM3OfOrdinal()
+        public void GetVectorIsSM3OfKeyAndOrdinal()
         {
+            E7SM4FJ e7SM4FJ = Initialized(JKMSource.JDD, E7SM4JMEnum.SM4加密, CipherMode.CBC, PaddingMode.PKCS7, KeyHex, IVHex);
             byte[] output = new byte[16];
-            new E7SM4FJ().GetVector(1, output);
-            Assert.Equal("88C0CFFA4C713446A03F1FFF1630AA63", System.Convert.ToHexString(output));
+            e7SM4FJ.GetVector(1, output);
+            Assert.Equal("D2B76DFE52CF70F6E2D21BDA1896A4D1", System.Convert.ToHexString(output));
         }
 
         [Fact]
