@@ -131,10 +131,9 @@ namespace DBUtility
             {
                 byte[] inArray = Encoding.UTF8.GetBytes(msg);
                 List<byte> list = new List<byte>();
-                uint optflag = Convert.ToUInt32(0);
-                using (AES aES = new AES(CipherDirection.Encrypt, mode, padding, optflag))
+                using (AES aES = new AES(CipherDirection.Encrypt, mode, padding, 0))
                 {
-                    if (mode.Equals((Com.FirstSolver.Security.CipherMode)5))
+                    if (mode.Equals(CipherMode.ECB))
                     {
                         aES.Initialize(mSecretKey, null);
                     }
@@ -184,7 +183,7 @@ namespace DBUtility
                 List<byte> list = new List<byte>();
                 using (SM4 sM = new SM4(CipherDirection.Encrypt, mode, padding))
                 {
-                    if (mode.Equals((Com.FirstSolver.Security.CipherMode)5))
+                    if (mode.Equals(CipherMode.ECB))
                     {
                         sM.Initialize(mSecretKey, null);
                     }
@@ -231,7 +230,7 @@ namespace DBUtility
                 List<byte> myByteList = new List<byte>();
                 using (SM4 sM = new SM4(CipherDirection.Decrypt, mode, padding))
                 {
-                    if (mode.Equals((Com.FirstSolver.Security.CipherMode)5))
+                    if (mode.Equals(CipherMode.ECB))
                     {
                         sM.Initialize(mSecretKey, null);
                     }

@@ -11,7 +11,7 @@ namespace Com.FirstSolver.Security
     }
 
     /// <summary>
-    /// 分组密码模式（ECB的值为5，DBUtility以此判断是否不用向量）
+    /// 分组密码模式
     /// </summary>
     public enum CipherMode
     {
