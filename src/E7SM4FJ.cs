@@ -268,7 +268,7 @@ namespace DBUtility
         /// <returns></returns>
         private string AESSelfTest()
         {
-            string String = "";//返回空字符串代表结果正确，返回+'字符'代表错误类型
+            string result = "";//返回空字符串代表结果正确，返回+'字符'代表错误类型
             try
             {
                 int i = 0;
@@ -309,8 +309,8 @@ namespace DBUtility
                     {
                         if (!(buf[j] == my[i >> 1, j]))
                         {
-                            String = ("ECB自检失败！");
-                            return String;
+                            result = "ECB自检失败！";
+                            return result;
                         }
                     }
                     ++i;
@@ -366,8 +366,8 @@ namespace DBUtility
                             {
                                 if (!(m_tmp[j] == my[i >> 1, j]))
                                 {
-                                    String = ("CBC自检失败！");
-                                    return String;
+                                    result = "CBC自检失败！";
+                                    return result;
                                 }
                             }
                         }
@@ -377,8 +377,8 @@ namespace DBUtility
                             {
                                 if (!(buf[j] == my[i >> 1, j]))
                                 {
-                                    String = ("CBC自检失败！");
-                                    return String;
+                                    result = "CBC自检失败！";
+                                    return result;
                                 }
                             }
                         }
@@ -390,9 +390,9 @@ namespace DBUtility
             }
             catch (Exception)
             {
-                String = "CBC自检异常！";
+                result = "CBC自检异常！";
             }
-            return String;
+            return result;
         }
         /// <summary>
         /// SM4加密解密自检
@@ -400,7 +400,7 @@ namespace DBUtility
         /// <returns></returns>
         private string SM4SelfTest()
         {
-            string String = "";//返回空字符串代表结果正确，返回+'字符'代表错误类型
+            string result = "";//返回空字符串代表结果正确，返回+'字符'代表错误类型
             try
             {
                 byte[] buf1 = new byte[16];
@@ -419,8 +419,8 @@ namespace DBUtility
                     {
                         if (!(buf1[i] == this.sm4_test_ecb_enc[2][i]))
                         {
-                            String = ("ECB自检失败！");
-                            return String;
+                            result = "ECB自检失败！";
+                            return result;
                         }
                     }
 
@@ -434,8 +434,8 @@ namespace DBUtility
                     {
                         if (!(buf1[i] == this.sm4_test_ecb_enc[3][i]))
                         {
-                            String = ("ECB自检失败！");
-                            return String;
+                            result = "ECB自检失败！";
+                            return result;
                         }
                     }
                 }
@@ -443,9 +443,9 @@ namespace DBUtility
             }
             catch (Exception)
             {
-                String = "ECB自检异常！";
+                result = "ECB自检异常！";
             }
-            return String;
+            return result;
         }
 
         /// <summary>
