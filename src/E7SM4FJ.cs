@@ -276,8 +276,7 @@ namespace DBUtility
                 {
                     byte[] buf = new byte[16];
                     Array.Clear(buf, 0, buf.Length);
-                    List<byte> Output_Len;
-                    Output_Len = new List<byte>();
+                    List<byte> output = new List<byte>();
 
                     CipherDirection cz;
                     byte[,] my;
@@ -300,9 +299,9 @@ namespace DBUtility
                         aES.Initialize(mB, null);
                         for (int j = 0; j < 10000; j++)
                         {
-                            Output_Len.Clear();
-                            aES.TransformFinalBlock(buf, 0, buf.Length, Output_Len);
-                            Array.Copy(Output_Len.ToArray(), buf, buf.Length);
+                            output.Clear();
+                            aES.TransformFinalBlock(buf, 0, buf.Length, output);
+                            Array.Copy(output.ToArray(), buf, buf.Length);
                         }
                     }
                     for (int j = 0; j < 16; j++)
@@ -326,8 +325,7 @@ namespace DBUtility
                     byte[] tmp_IVec = new byte[16];
                     Array.Clear(tmp_IVec, 0, tmp_IVec.Length);
 
-                    List<byte> Output_Len;
-                    Output_Len = new List<byte>();
+                    List<byte> output = new List<byte>();
                     CipherDirection cz;
                     byte[,] my;
                     if (i % 2 == 0)
@@ -348,9 +346,9 @@ namespace DBUtility
                         aES.Initialize(mB, tmp_IVec);
                         for (int j = 0; j < 10000; j++)
                         {
-                            Output_Len.Clear();
-                            aES.TransformBlock(buf, 0, buf.Length, Output_Len);
-                            Array.Copy(Output_Len.ToArray(), buf, buf.Length);
+                            output.Clear();
+                            aES.TransformBlock(buf, 0, buf.Length, output);
+                            Array.Copy(output.ToArray(), buf, buf.Length);
                             if (cz.Equals(CipherDirection.Encrypt))
                             {
                                 byte[] data = new byte[16];
@@ -359,7 +357,7 @@ namespace DBUtility
                                 data.CopyTo(buf, 0);
                             }
                         }
-                        aES.TransformFinalBlock(null, 0, 0, Output_Len);
+                        aES.TransformFinalBlock(null, 0, 0, output);
                         if (cz.Equals(CipherDirection.Encrypt))
                         {
                             for (int j = 0; j < 16; j++)
@@ -405,16 +403,16 @@ namespace DBUtility
             {
                 byte[] buf1 = new byte[16];
                 byte[] buf2 = new byte[16];
-                List<byte> Output_Len = new List<byte>();
+                List<byte> output = new List<byte>();
 
                 Array.Copy(this.sm4_test_ecb_enc[0], buf1, 16);
                 Array.Copy(this.sm4_test_ecb_enc[0], buf2, 16);
                 using (SM4 sM = new SM4(CipherDirection.Encrypt, CipherMode.ECB, PaddingMode.None))
                 {
                     sM.Initialize(buf2, null);
-                    Output_Len.Clear();
-                    sM.TransformFinalBlock(buf1, 0, buf1.Length, Output_Len);
-                    Array.Copy(Output_Len.ToArray(), buf1, buf1.Length);
+                    output.Clear();
+                    sM.TransformFinalBlock(buf1, 0, buf1.Length, output);
+                    Array.Copy(output.ToArray(), buf1, buf1.Length);
                     for (int i = 0; i < 16; i++)
                     {
                         if (!(buf1[i] == this.sm4_test_ecb_enc[2][i]))
@@ -426,9 +424,9 @@ namespace DBUtility
 
                     for (int i = 1; i < 1000000; ++i)
                     {
-                        Output_Len.Clear();
-                        sM.TransformFinalBlock(buf1, 0, buf1.Length, Output_Len);
-                        Array.Copy(Output_Len.ToArray(), buf1, buf1.Length);
+                        output.Clear();
+                        sM.TransformFinalBlock(buf1, 0, buf1.Length, output);
+                        Array.Copy(output.ToArray(), buf1, buf1.Length);
                     }
                     for (int i = 0; i < 16; i++)
                     {
