@@ -278,20 +278,20 @@ namespace DBUtility
                     Array.Clear(buf, 0, buf.Length);
                     List<byte> output = new List<byte>();
 
-                    CipherDirection cz;
+                    CipherDirection direction;
                     byte[,] my;
                     if (i % 2 == 0)
                     {
-                        cz = CipherDirection.Decrypt;
+                        direction = CipherDirection.Decrypt;
                         my = aes_test_ecb_dec;
                     }
                     else
                     {
-                        cz = CipherDirection.Encrypt;
+                        direction = CipherDirection.Encrypt;
                         my = aes_test_ecb_enc;
                     }
 
-                    using (AES aES = new AES(cz, CipherMode.ECB, PaddingMode.None, 0x0))
+                    using (AES aES = new AES(direction, CipherMode.ECB, PaddingMode.None, 0x0))
                     {
                         byte[] mB = new byte[(128 + ((i >> 1) * 64)) >> 3];
                         Array.Clear(mB, 0, mB.Length);
@@ -326,19 +326,19 @@ namespace DBUtility
                     Array.Clear(tmp_IVec, 0, tmp_IVec.Length);
 
                     List<byte> output = new List<byte>();
-                    CipherDirection cz;
+                    CipherDirection direction;
                     byte[,] my;
                     if (i % 2 == 0)
                     {
-                        cz = CipherDirection.Decrypt;
+                        direction = CipherDirection.Decrypt;
                         my = aes_test_cbc_dec;
                     }
                     else
                     {
-                        cz = CipherDirection.Encrypt;
+                        direction = CipherDirection.Encrypt;
                         my = aes_test_cbc_enc;
                     }
-                    using (AES aES = new AES(cz, CipherMode.CBC, PaddingMode.None, 0x0))
+                    using (AES aES = new AES(direction, CipherMode.CBC, PaddingMode.None, 0x0))
                     {
                         byte[] mB = new byte[(128 + ((i >> 1) * 64)) >> 3];
                         Array.Clear(mB, 0, mB.Length);
@@ -349,7 +349,7 @@ namespace DBUtility
                             output.Clear();
                             aES.TransformBlock(buf, 0, buf.Length, output);
                             Array.Copy(output.ToArray(), buf, buf.Length);
-                            if (cz.Equals(CipherDirection.Encrypt))
+                            if (direction.Equals(CipherDirection.Encrypt))
                             {
                                 byte[] data = new byte[16];
                                 m_tmp.CopyTo(data, 0);
@@ -358,7 +358,7 @@ namespace DBUtility
                             }
                         }
                         aES.TransformFinalBlock(null, 0, 0, output);
-                        if (cz.Equals(CipherDirection.Encrypt))
+                        if (direction.Equals(CipherDirection.Encrypt))
                         {
                             for (int j = 0; j < 16; j++)
                             {
